@@ -39,7 +39,7 @@ namespace Json.Controllers
             var InstagramDataCount = 0;
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create("https://api.instagram.com/v1/tags/ProudToBeIndian/media/recent?count=33&access_token=YOUR_ACCESS_TOKEN");     
+                var request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["InstagramApiUrl"] + "/v1/tags/ProudToBeIndian/media/recent?count=33&access_token=YOUR_ACCESS_TOKEN");     
                 request.Method = "GET";
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Json.MvcApplication" Language="C#" %>
