@@ -15,9 +15,9 @@ def get(path):
         return response.read().decode()
 
 
-def rows(sql="SELECT InstagramId, MediaType, MediaSharedeUrl, UserName, Status FROM Instagrams ORDER BY Id", *args):
+def sql(query, *args):
     with sqlite3.connect(DB) as db:
-        return db.execute(sql, args).fetchall()
+        return db.execute(query, args).fetchall()
 
 
 def test_index_leaves_empty_file():
@@ -28,14 +28,14 @@ def test_index_leaves_empty_file():
 def test_read_instagram_record_stores_new_tag_items():
     get("/Home/ReadInstagramRecord")
     get("/Home/ReadInstagramRecord")
-    assert rows() == [
+    assert sql("SELECT InstagramId, MediaType, MediaSharedeUrl, UserName, Status FROM Instagrams ORDER BY Id") == [
         ("1003_11", "image", "https://example.com/c3.jpg", "https://www.instagram.com/asha", "Approved"),
         ("1002_12", "video", "https://example.com/b2.mp4", "https://www.instagram.com/ravi", "Approved"),
         ("1001_13", "image", "https://example.com/a1.jpg", "https://www.instagram.com/meera", "Approved")]
 
 
 def test_update_json_exports_approved_rows():
-    rows("UPDATE Instagrams SET Status = ? WHERE InstagramId = ?", "Rejected", "1003_11")
+    sql("UPDATE Instagrams SET Status = ? WHERE InstagramId = ?", "Rejected", "1003_11")
     get("/Home/UpdateJson")
     items = json.load(open(FILE))
     assert [(i["Id"], i["InstagramId"], i["Text"]) for i in items] == [(1, None, "Parade"), (2, None, "Old fort")]
