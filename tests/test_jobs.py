@@ -31,16 +31,19 @@ def test_read_instagram_record_stores_new_tag_items():
     assert sql("SELECT InstagramId, MediaType, MediaSharedeUrl, UserName, Status FROM Instagrams ORDER BY Id") == [
         ("1003_11", "image", "https://example.com/c3.jpg", "https://www.instagram.com/asha", "Approved"),
         ("1002_12", "video", "https://example.com/b2.mp4", "https://www.instagram.com/ravi", "Approved"),
-        ("1001_13", "image", "https://example.com/a1.jpg", "https://www.instagram.com/meera", "Approved")]
+        ("1001_13", "image", "https://example.com/a1.jpg", "https://www.instagram.com/meera", "Approved"),
+        ("0999_15", "carousel", "https://example.com/e5.jpg", "https://www.instagram.com/asha", "Approved"),
+        ("0998_16", "image", "https://example.com/d4.jpg", "https://www.instagram.com/ravi", "Approved")]
 
 
 def test_update_json_exports_approved_rows():
     sql("UPDATE Instagrams SET Status = ? WHERE InstagramId = ?", "Rejected", "1003_11")
     get("/Home/UpdateJson")
     items = json.load(open(FILE))
-    assert [(i["Id"], i["InstagramId"], i["Text"]) for i in items] == [(1, None, "Parade"), (2, None, "Old fort")]
+    assert [(i["Id"], i["InstagramId"], i["Text"]) for i in items] == [
+        (1, None, "Parade"), (2, None, "Old fort"), (3, None, "Festival"), (4, None, None)]
     page = get("/")
-    assert '<video src="https://example.com/b2.mp4"' in page and "Old fort" in page and "Flag at dawn" not in page
+    assert '<video src="https://example.com/b2.mp4"' in page and "Old fort" in page and '<img src="https://example.com/e5.jpg"' in page and "Flag at dawn" not in page
 
 
 def test_read_instagram_record_without_api_shows_error():

@@ -55,10 +55,10 @@ namespace Json.Controllers
                         using (JsonContext objJsonRepository = new JsonContext())
                         {
                             var instagramData = new Instagram();
-                            // Any type other than "image" is read from the videos branch.
-                            string imageUrl = data.type == "image" ? data.images.standard_resolution.url : data.videos.standard_resolution.url;
+                            // Only a "video" is read from the videos branch; other types carry images.
+                            string imageUrl = data.type == "video" ? data.videos.standard_resolution.url : data.images.standard_resolution.url;
 
-                            instagramData.Text = data.caption.text;
+                            instagramData.Text = data.caption == null ? null : data.caption.text;
                             instagramData.InstagramId = data.id;
                             instagramData.UserName = "https://www.instagram.com/" + data.user.username;
                             instagramData.CreateDate = DateTime.Now;
