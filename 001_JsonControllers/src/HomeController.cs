@@ -86,7 +86,7 @@ namespace Json.Controllers
                     if (stream1 != null)
                         stream1.Close();
                 }
-                ViewBag.CountData = InstagramDataCount;
+                TempData["CountData"] = InstagramDataCount;
                 return RedirectToAction("Index");
             }
             catch (Exception ex)
