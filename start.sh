@@ -3,10 +3,10 @@
 # Instagram API stand-in, until Ctrl+C; then stops all that it started.
 set -e
 cd "$(dirname "$0")"
-ROOT=$PWD/001_JsonControllers
+ROOT=$PWD/JsonControllers
 dotnet build -nologo -v q $ROOT/JsonControllers.csproj
 mkdir -p $ROOT/App_Data .run
-sqlite3 $ROOT/App_Data/Json.db < 002_JsonEntity/Instagrams.sql
+sqlite3 $ROOT/App_Data/Json.db < JsonEntity/Instagrams.sql
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 trap exit INT TERM
 python3 stubs/instagram_api.py 8081 &

@@ -5,7 +5,7 @@ It empties the web root's JsonData folder and database first.
 import json, os, shutil, signal, sqlite3, subprocess, time, urllib.request
 
 MAIN = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..")
-ROOT = os.path.join(MAIN, "001_JsonControllers")
+ROOT = os.path.join(MAIN, "JsonControllers")
 DB = os.path.join(ROOT, "App_Data", "Json.db")
 FILE = os.path.join(ROOT, "JsonData", "InstagramData.json")
 
