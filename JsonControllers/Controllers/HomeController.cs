@@ -102,7 +102,6 @@ namespace Json.Controllers
                 try
                 {
                     IEnumerable<Instagram> InstagramData;
-                    List<Instagram> InstagramDatacontext1;
 
                     InstagramData = InstagramDataContext.ObjInstagramDatas.Where(x => x.Status == "Approved").ToList();
                     // Ids are renumbered from 1 in list order, so three approved rows get Id 1, 2
@@ -120,8 +119,7 @@ namespace Json.Controllers
                         UserName = obj.UserName,
                         Id = index + 1,
                     });
-                    InstagramDatacontext1 = InstagramData2.ToList();
-                    var data = JsonConvert.SerializeObject(InstagramDatacontext1);
+                    var data = JsonConvert.SerializeObject(InstagramData2.ToList());
                     if (data != null)
                     {
                         if (!Directory.Exists(Server.MapPath("~/JsonData")))
